@@ -356,9 +356,7 @@ namespace Agilent.Api.DspMath
 			// For complex w, c^w has magnitude |c|^Re(w) * e^(-Im(w)*arg c) and phase Re(w)*arg c
 			// + Im(w)*ln|c|.
 			double magOut = Math.Pow(magSq, 0.5*exponent.Re) * Math.Exp(-exponent.Im * arg);
-			// This phase adds exponent.Im itself rather than exponent.Im * ln|c|, so it matches
-			// the formula above only when |c| is e.
-			double phase = exponent.Re*arg + exponent.Im;
+			double phase = exponent.Re*arg + exponent.Im*0.5*Math.Log(magSq);
             return new Complex(magOut * Math.Cos(phase), magOut * Math.Sin(phase));
 		}
 

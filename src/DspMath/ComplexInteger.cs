@@ -376,8 +376,8 @@ namespace Agilent.Api.DspMath
 			double magSq = Re*Re + Im*Im;	// |c|^2
 			double arg = Math.Atan2(Im, Re);	// arg(c)
 			double magOut = Math.Pow(magSq, 0.5*exponent.Re) * Math.Exp(-exponent.Im * arg);
-			// The integer exponent parts give only whole-number powers and phase offsets.
-			double phase = exponent.Re*arg + exponent.Im;
+			// The integer exponent parts give only whole-number powers.
+			double phase = exponent.Re*arg + exponent.Im*0.5*Math.Log(magSq);
             return new ComplexInteger((int)Math.Round(magOut * Math.Cos(phase)), (int)Math.Round(magOut * Math.Sin(phase)));
 		}
 

@@ -380,9 +380,9 @@ namespace Agilent.Api.DspMath
 		{
 			int count = X.Length;
 			Complex[] Y = new Complex[count];
-			// Rotates by count/2+1. For example count 4 maps Y to X[3],X[0],X[1],X[2], and for
-			// even counts this differs from the usual count/2 centering shift.
-			int midIdx = count/2+1;
+			// Rotates by (count+1)/2, which moves zero frequency to index count/2. For example
+			// count 4 maps Y to X[2],X[3],X[0],X[1].
+			int midIdx = (count+1)/2;
 			for (int i = 0; i < count; ++i)
 				Y[i] = X[(i+midIdx) % count];
 			return Y;

@@ -304,15 +304,15 @@ namespace Agilent.Api.DspMath {
         }
         /// <summary>
         /// Splits a spectrum into conjugate-symmetric and conjugate-antisymmetric parts, which are
-        /// the transforms of the real and imaginary parts of the time signal. Index 0 of odd is
-        /// left zero.
+        /// the transforms of the real and imaginary parts of the time signal.
         /// </summary>
         private void EvenOdd(Complex [] x, out Complex [] even, out Complex [] odd ) {
             int	Length = x.Length ;
             int	LengthDivTwo = Length >> 1 ;
             even = new Complex [ Length ] ;
             odd  = new Complex [ Length ] ;
-            even[0] = x[0] ;
+            even[0] = new Complex( x[0].Re, 0 ) ;
+            odd[0] = new Complex( 0, x[0].Im ) ;
             for ( int indexplus = 1, indexminus = Length-1;
                 indexplus <= LengthDivTwo; indexplus++, indexminus-- ) {
                 even[indexplus] = 0.5*( x[indexplus] + x[indexminus].Conjugate ) ;

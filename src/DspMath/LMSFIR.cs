@@ -19,6 +19,26 @@ namespace Agilent.Api.DspMath {
             double bw = 0.4*fs ;
             return Design(fs, bw, nTaps, aMag, aPhase);
         }
+
+        /// <summary>
+        /// Fits the table entries from 0 Hz up to bw, entry i lying at i*(fs/2)/(aMag.Length-1). Each
+        /// entry above 0 Hz is mirrored to -f with the conjugate response, so the taps come out real.
+        /// </summary>
+        public static Complex[] Design( double fs, double bw, short nTaps, double[] aMag, double[] aPhase ) {
+            double df = 0.5*fs/( aMag.Length-1 ) ;
+            System.Collections.Generic.List<Complex> H = new System.Collections.Generic.List<Complex>() ;
+            System.Collections.Generic.List<double> F = new System.Collections.Generic.List<double>() ;
+            for( int i = 0; i < aMag.Length && i*df <= bw; i++ ) {
+                Complex response = Complex.FromPolarComplex( aMag[i], aPhase[i] ) ;
+                H.Add( response ) ;
+                F.Add( i*df ) ;
+                if ( i > 0 ) {
+                    H.Add( response.Conjugate ) ;
+                    F.Add( -i*df ) ;
+                }
+            }
+            return Design( fs, 2*( nTaps/2 )+1, H.ToArray(), F.ToArray() ) ;
+        }
  
         /// <summary>
         /// Least-squares FIR design: it solves A·h ≈ H, where A[f,k] = exp(-jω(k - tZero)) at each
