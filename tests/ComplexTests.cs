@@ -77,33 +77,47 @@ namespace DspMath.Tests
 		[Fact]
 		public void ComplexInteger_Arithmetic()
 		{
-			ComplexInteger a = new ComplexInteger(3, 4);
-			ComplexInteger b = new ComplexInteger(new ComplexInteger(1, -2));
-			AssertExactly(new ComplexInteger(4, 2), a + b);
-			AssertExactly(new ComplexInteger(2, 6), a - b);
-			AssertExactly(new ComplexInteger(5, 4), a + 2);
-			AssertExactly(new ComplexInteger(-1, -4), 2 - a);
-			AssertExactly(new ComplexInteger(-1, 2), a / b);
+			// 32768 is 1.0: a is 1.5 + 2i and b is 0.5 - 1i.
+			ComplexInteger a = new ComplexInteger(49152, 65536);
+			ComplexInteger b = new ComplexInteger(new ComplexInteger(16384, -32768));
+			AssertExactly(new ComplexInteger(65536, 32768), a + b);
+			AssertExactly(new ComplexInteger(32768, 98304), a - b);
+			AssertExactly(new ComplexInteger(90112, -16384), a * b);
+			AssertExactly(new ComplexInteger(24576, 32768), a * 16384);
+			AssertExactly(new ComplexInteger(24576, 32768), 16384 * a);
+			AssertExactly(new ComplexInteger(-32768, 65536), a / b);
+			AssertExactly(new ComplexInteger(49154, 65536), a + 2);
+			AssertExactly(new ComplexInteger(-49150, -65536), 2 - a);
 			AssertExactly(new ComplexInteger(3, -3), new ComplexInteger(7, -7) / 2);
 			Assert.Throws<DivideByZeroException>(() => a / 0);
-			Assert.Equal(5, a.Magnitude);
-			Assert.Equal(25, a.MagnitudeSquared);
-			Assert.Equal(1, a.Phase);
-			AssertExactly(new ComplexInteger(3, -4), a.Conjugate);
-			AssertExactly(new ComplexInteger(0, 2), new ComplexInteger(-4, 0).Sqrt);
-			AssertExactly(new ComplexInteger(-7, 24), a.Pow(2));
-			Assert.True(a == new ComplexInteger(3, 4) && a != b && !a.Equals(a.Conjugate));
-			Assert.Equal("(1 - 2i)", b.ToString());
+			Assert.Throws<DivideByZeroException>(() => a / ComplexInteger.Zero);
+			Assert.Equal(81920, a.Magnitude);
+			Assert.Equal(204800, a.MagnitudeSquared);
+			Assert.Equal(51472, ComplexInteger.I.Phase);
+			AssertExactly(new ComplexInteger(0, 32768), ComplexInteger.FromPolarComplex(32768, 51472));
+			AssertExactly(new ComplexInteger(49152, -65536), a.Conjugate);
+			AssertExactly(new ComplexInteger(0, 65536), new ComplexInteger(-131072, 0).Sqrt);
+			AssertExactly(new ComplexInteger(-57344, 196608), a.Pow(2));
+			AssertExactly(new ComplexInteger(-32768, 0), ComplexInteger.I * ComplexInteger.I);
+			Assert.True(a == new ComplexInteger(49152, 65536) && a != b && !a.Equals(a.Conjugate));
+			Assert.Equal("(16384 - 32768i)", b.ToString());
 			AssertExactly(new ComplexInteger(0, 32768), ComplexInteger.I);
-			AssertExactly(new Complex(0.5, -1.0), (Complex)new ComplexInteger(16384, -32768));
-			Assert.Equal(0, a.CompareTo(5));
+			AssertExactly(new Complex(0.5, -1.0), (Complex)b);
+			Assert.Equal(0, a.CompareTo(81920));
+			Assert.True(a.CompareTo(81920.5f) < 0);
+
+			ComplexInteger unit = new ComplexInteger(3, 4);
+			unit.Normalize();
+			AssertExactly(new ComplexInteger(19661, 26214), unit);
 			Assert.Throws<DivideByZeroException>(() => ComplexInteger.Zero.Normalize());
 		}
 
 		[Fact]
 		public void ComplexInteger_PowOfComplexTurnsByTheLogOfTheMagnitude()
 		{
-			AssertExactly(new ComplexInteger(-11, -99), new ComplexInteger(100, 0).Pow(new ComplexInteger(1, 1)));
+			// 2^i is cos(ln 2) + i sin(ln 2), with 32768 as 1.0.
+			AssertExactly(new ComplexInteger(25206, 20937), new ComplexInteger(65536, 0).Pow(ComplexInteger.I));
+			AssertExactly(new ComplexInteger(-57344, 196608), new ComplexInteger(49152, 65536).Pow(new ComplexInteger(65536, 0)));
 		}
 	}
 }

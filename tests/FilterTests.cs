@@ -100,6 +100,7 @@ namespace DspMath.Tests
 			for (int n = 0; n < yim.Length; ++n)
 				expected[n] += yim[n];
 			Filter filter = new Filter(hre, 1, him, 2, x.Length);
+			Assert.Equal(6, filter.Length);
 			Complex[] y2 = filter.FilterArray(x, false);
 			Assert.Equal(expected.Length, y2.Length);
 			AssertClose(expected, y2, y2.Length);
@@ -146,6 +147,7 @@ namespace DspMath.Tests
 			for (int i = 0; i < y.Length; ++i)
 				Assert.Equal(expected[i].Re, y[i], 4);
 			Assert.Throws<ArgumentException>(() => filter.FilterStream(new MemoryStream(bytes), new MemoryStream(), (uint)samples.Length, true));
+			Assert.Throws<EndOfStreamException>(() => filter.FilterStream(new MemoryStream(bytes), new MemoryStream(), (uint)samples.Length + 1, false));
 		}
 	}
 }

@@ -49,12 +49,11 @@ namespace Agilent.Api.DspMath
 		/// Converts a number from exponent form to Cartesian form.
 		/// </summary>
 		/// <param name="mag">The magnitude of the complex number</param>
-		/// <param name="phase">The phase, in radians</param>
+		/// <param name="phase">The phase, in radians, with 32768 as 1.0</param>
 		/// <returns>The Cartesian (a + bi) representation of the number.</returns>
         public static ComplexInteger FromPolarComplex(int mag, int phase)
 		{
-            // The phase is a whole number of radians, so only integer angles can be expressed.
-            return new ComplexInteger((int)Math.Round(Math.Cos(phase) * mag), (int)Math.Round(Math.Sin(phase) * mag));
+            return new ComplexInteger((int)Math.Round(Math.Cos(phase / 32768.0) * mag), (int)Math.Round(Math.Sin(phase / 32768.0) * mag));
 		}
 		object ICloneable.Clone()	
 		{
@@ -94,16 +93,15 @@ namespace Agilent.Api.DspMath
 		/// </summary>
         public int MagnitudeSquared
 		{
-			// This property squares in int, so parts above 46340 overflow, unlike Magnitude.
-			get { return Re*Re + Im*Im; }
+			// Squares in long and scales back by 2^15, so 1.0 gives 32768, as c * c.Conjugate does.
+			get { return (int)(((long)Re*Re + (long)Im*Im) >> 15); }
 		}
 		/// <summary>
-		/// Returns the phase, in radians, of the complex number.
+		/// Returns the phase, in radians with 32768 as 1.0, of the complex number.
 		/// </summary>
         public int Phase
 		{
-            // Phase is rounded to whole radians, giving only -3..3.
-            get { return (int)Math.Round(Math.Atan2(Im, Re)); }
+            get { return (int)Math.Round(Math.Atan2(Im, Re) * 32768); }
 		}
 		/// <summary>
 		/// Returns the conjugate of the number.
@@ -115,20 +113,18 @@ namespace Agilent.Api.DspMath
             get { return new ComplexInteger(Re, -Im); }
 		}
 		/// <summary>
-		/// Divides both parts of the complex number by its magnitude, rounding the results.
+		/// Divides both parts of the complex number by its magnitude, rounding the results to the
+		/// 32768 scale; for example (3,4) becomes (19661,26214).
 		/// </summary>
 		public void Normalize()
 		{
-            // The int products can overflow before the conversion to double.
-            double mag = Math.Sqrt((double)(Re * Re + Im * Im));
+            double mag = Math.Sqrt((double)Re * Re + (double)Im * Im);
 
             if (mag == 0.0)
                 throw new DivideByZeroException("Attempt to normalize complex number equal to zero.");
 
-            // Gives only unit-sized parts, -1, 0 or 1, and not the 32768 scale used by the Complex
-            // conversion; for example (3,4) becomes (1,1).
-            Re = (int)Math.Round(Re / mag);
-            Im = (int)Math.Round(Im / mag);
+            Re = (int)Math.Round(Re * 32768.0 / mag);
+            Im = (int)Math.Round(Im * 32768.0 / mag);
 		}
 
 		/// <summary>
@@ -177,7 +173,7 @@ namespace Agilent.Api.DspMath
 			else if (o is int)
 				return Magnitude.CompareTo((int)o);
             else if (o is float)
-                return Magnitude.CompareTo((float)o);
+                return ((float)Magnitude).CompareTo((float)o);
             else
                 throw new ArgumentException();
 		}
@@ -286,9 +282,8 @@ namespace Agilent.Api.DspMath
 		/// </summary>
         public static ComplexInteger operator *(ComplexInteger c, int x)
 		{
-            // Shifts by 14 while the conversion uses 2^15 as one, so the result is twice the
-            // product at that scale. The int product can also overflow when both values are large.
-            return new ComplexInteger(((x * c.Re) >> 14), ((x * c.Im) >> 14));
+            // Both factors use 2^15 as one, so the long product is shifted back by 15.
+            return new ComplexInteger((int)(((long)x * c.Re) >> 15), (int)(((long)x * c.Im) >> 15));
 		}
 
 		/// <summary>
@@ -296,16 +291,16 @@ namespace Agilent.Api.DspMath
 		/// </summary>
         public static ComplexInteger operator *(int x, ComplexInteger c)
 		{
-            return new ComplexInteger(((x * c.Re) >> 14), ((x * c.Im) >> 14));
+            return new ComplexInteger((int)(((long)x * c.Re) >> 15), (int)(((long)x * c.Im) >> 15));
 		}
 		/// <summary>
 		/// Multiplication operator
 		/// </summary>
         public static ComplexInteger operator *(ComplexInteger a, ComplexInteger b)
 		{
-            // Same scale factor of 2 as the scalar product; the shift on a negative value rounds
-            // toward negative infinity.
-            return new ComplexInteger((((a.Re * b.Re) - (a.Im * b.Im)) >> 14), (((a.Re * b.Im) + (a.Im * b.Re)) >> 14));
+            // Same long product and shift as the scalar product; the shift on a negative value
+            // rounds toward negative infinity.
+            return new ComplexInteger((int)((((long)a.Re * b.Re) - ((long)a.Im * b.Im)) >> 15), (int)((((long)a.Re * b.Im) + ((long)a.Im * b.Re)) >> 15));
 		}
 		/// <summary>
 		/// Division operator
@@ -322,13 +317,14 @@ namespace Agilent.Api.DspMath
 		/// </summary>
         public static ComplexInteger operator /(ComplexInteger a, ComplexInteger b)
 		{
-            // Unlike the scalar version, a zero divisor is not checked and leads to a cast of NaN
-            // or Infinity to int.
-            double d = 1.0 / (b.Re * b.Re + b.Im * b.Im);
+			if (b.Re == 0 && b.Im == 0)
+				throw new DivideByZeroException();
+            // The quotient is scaled back up by 2^15, so 1.0 / 1.0 gives 32768.
+            double d = 32768.0 / ((double)b.Re * b.Re + (double)b.Im * b.Im);
 
             ComplexInteger c;
-            c.Re = (int)Math.Round((a.Re * b.Re + a.Im * b.Im) * d);
-            c.Im = (int)Math.Round((a.Im * b.Re - a.Re * b.Im) * d);
+            c.Re = (int)Math.Round(((double)a.Re * b.Re + (double)a.Im * b.Im) * d);
+            c.Im = (int)Math.Round(((double)a.Im * b.Re - (double)a.Re * b.Im) * d);
             return c;
 		}
 
@@ -340,14 +336,14 @@ namespace Agilent.Api.DspMath
 			get
 			{
                 ComplexInteger s;
-                double mag = Math.Sqrt((double)(Re * Re + Im * Im));
-                // Works on raw integer values, so the result is not rescaled to the 32768
-                // convention.
-                s.Re = (int)Math.Round(Math.Sqrt(0.5 * (mag + Re)));
+                double mag = Math.Sqrt((double)Re * Re + (double)Im * Im);
+                // The root of x/32768 is scaled by 32768, so each root is taken of 32768 times
+                // the raw value.
+                s.Re = (int)Math.Round(Math.Sqrt(16384.0 * (mag + Re)));
                 if (Im >= 0)
-                    s.Im = (int)Math.Round(Math.Sqrt(0.5 * (mag - Re)));
+                    s.Im = (int)Math.Round(Math.Sqrt(16384.0 * (mag - Re)));
                 else
-                    s.Im = (int)Math.Round(-Math.Sqrt(0.5 * (mag - Re)));
+                    s.Im = (int)Math.Round(-Math.Sqrt(16384.0 * (mag - Re)));
 				return s;
 			}
 		}
@@ -359,7 +355,7 @@ namespace Agilent.Api.DspMath
         public ComplexInteger Pow(int exponent)
 		{
             ComplexInteger result;
-            double mag = Math.Pow((double)(Re * Re + Im * Im), exponent * 0.5);
+            double mag = 32768.0 * Math.Pow(((double)Re * Re + (double)Im * Im) / (32768.0 * 32768.0), exponent * 0.5);
             double r = Math.Atan2(Im, Re) * exponent;
             result.Re = (int)Math.Round(mag * Math.Cos(r));
             result.Im = (int)Math.Round(mag * Math.Sin(r));
@@ -372,12 +368,12 @@ namespace Agilent.Api.DspMath
 		/// </summary>
         public ComplexInteger Pow(ComplexInteger exponent)
 		{
-			// Int products can overflow before being widened to double.
-			double magSq = Re*Re + Im*Im;	// |c|^2
+			// Base and exponent are read with 32768 as 1.0, and the result is scaled back by 32768.
+			double magSq = ((double)Re*Re + (double)Im*Im) / (32768.0 * 32768.0);	// |c|^2
 			double arg = Math.Atan2(Im, Re);	// arg(c)
-			double magOut = Math.Pow(magSq, 0.5*exponent.Re) * Math.Exp(-exponent.Im * arg);
-			// The integer exponent parts give only whole-number powers.
-			double phase = exponent.Re*arg + exponent.Im*0.5*Math.Log(magSq);
+			double wRe = exponent.Re / 32768.0, wIm = exponent.Im / 32768.0;	// w
+			double magOut = 32768.0 * Math.Pow(magSq, 0.5*wRe) * Math.Exp(-wIm * arg);
+			double phase = wRe*arg + wIm*0.5*Math.Log(magSq);
             return new ComplexInteger((int)Math.Round(magOut * Math.Cos(phase)), (int)Math.Round(magOut * Math.Sin(phase)));
 		}
 

@@ -158,7 +158,7 @@ namespace Agilent.Api.DspMath {
             return SuggestedFFTSize ;
         }
 
-        public int	Length { get { return h.Length ; } }
+        public int	Length { get { return (h == null) ? hre.Length : h.Length ; } }
 
         /// <summary>
         /// Adds the first OverlapCount IDFT samples onto the previous block's tail and overwrites
@@ -262,10 +262,13 @@ namespace Agilent.Api.DspMath {
                 }
                 Value = 0 ;
                 // Stream.Read may return fewer bytes than asked, so reading loops until the block
-                // is full.
+                // is full; a read of none means the stream ended before Length samples.
                 while ( Value < BlockSizeBytesToProcess ) {
-                    Value += x.Read( ForwardBuffer, Value,
+                    int ReadCount = x.Read( ForwardBuffer, Value,
                                      BlockSizeBytesToProcess - Value ) ;
+                    if ( ReadCount == 0 )
+                        throw new EndOfStreamException("Input Stream holds fewer than Length samples");
+                    Value += ReadCount ;
                 }
                 ReadByteCount += Value ;
                 Buffer.BlockCopy( ForwardBuffer, 0, InputBuffer, 0,
