@@ -329,30 +329,28 @@ namespace Agilent.Api.DspMath
 			}
 			else
 			{
-				factors = new int[cMaxFactorCount+1];
 				Factorize(Count, out factorCount, out factors);
 				m_currSize = Count;
 				m_numFactors = factorCount;
 				m_factors = factors;
 			}
-			int[] factorFactorial = new int[cMaxFactorCount+1];
-			int[] factorReciprocal = new int[cMaxFactorCount+1];
-			int i, j;
-			// For example Count 60 with factors 3,4,5 gives factorial 1,3,12 and reciprocal
-			// 20,5,1.
-			factorReciprocal[0] = Count;
-			factorFactorial[1] = 1;
-			factorReciprocal[1]= Count / factors[1];
+			int[] sofar = new int[cMaxFactorCount+1];
+			int[] remain = new int[cMaxFactorCount+1];
+			int i;
+			// For example Count 60 with factors 3,4,5 gives sofar 1,3,12 and remain 20,5,1.
+			remain[0] = Count;
+			sofar[1] = 1;
+			remain[1]= Count / factors[1];
 			for (i = 2; i <= factorCount; ++i)
 			{
-				factorFactorial[i] = factorFactorial[i-1] * factors[i-1];
-				factorReciprocal[i] = factorReciprocal[i-1] / factors[i];
+				sofar[i] = sofar[i-1] * factors[i-1];
+				remain[i] = remain[i-1] / factors[i];
 			}
 			
-			ReorderSeries(Count, factors, factorReciprocal, Source, ref Dest);
+			ReorderSeries(Count, factors, remain, Source, ref Dest);
 			for (i = 1; i <= factorCount; ++i)
 			{
-				SynthesizeFFT(factorFactorial[i], factors[i], factorReciprocal[i], ref Dest);
+				SynthesizeFFT(sofar[i], factors[i], remain[i], ref Dest);
 			}
 		}
         
