@@ -122,7 +122,6 @@ namespace Agilent.Api.DspMath {
             theDFT.ForwardDFT( hretemp, ref Hre, FFTSize ) ;
             Complex [] himtemp = new Complex [ FFTSize ] ;
             Array.Copy( him, 0, himtemp, 0, NTaps ) ;
-            Him = new Complex [ FFTSize ] ;
             theDFT.ForwardDFT( himtemp, ref Him, FFTSize ) ;
         }
 
@@ -239,7 +238,6 @@ namespace Agilent.Api.DspMath {
             Block.Initialize() ;
 
             int Value = 0 ;
-            new BinaryReader(x);
 
             // A partial final block is processed with only BlockRemainder samples read and
             // written.
@@ -251,7 +249,6 @@ namespace Agilent.Api.DspMath {
             int	BlockLength = BlockSize ;
             int	BlockSizeBytesToProcess = IoSizeBytes ;
             bool Initialized = true ;
-            int ReadByteCount = 0, WriteByteCount = 0 ;
 
             for ( uint BlockIndex = 0; BlockIndex < NumBlocksToProcess; BlockIndex++ ) {
                 if ( BlockIndex >= BlockCount ) {
@@ -270,7 +267,6 @@ namespace Agilent.Api.DspMath {
                         throw new EndOfStreamException("Input Stream holds fewer than Length samples");
                     Value += ReadCount ;
                 }
-                ReadByteCount += Value ;
                 Buffer.BlockCopy( ForwardBuffer, 0, InputBuffer, 0,
                                   BlockSizeBytesToProcess ) ;
                 // Only the first BlockSize entries are set; the rest of Block stays zero, as the
@@ -300,7 +296,6 @@ namespace Agilent.Api.DspMath {
                 }
                 Buffer.BlockCopy( OutputBuffer, 0, ReverseBuffer, 0, BlockSizeBytesToProcess ) ;
                 y.Write( ReverseBuffer, 0, BlockSizeBytesToProcess ) ;
-                WriteByteCount += BlockSizeBytesToProcess ;
                 Initialized = false ;
             }
 
@@ -325,8 +320,6 @@ namespace Agilent.Api.DspMath {
             }
         }
         public Complex [] FilterArray(Complex [] x, bool Circular) {
-            System.DateTime	staticstart = System.DateTime.Now ;
-
             // Paired filters store their taps in hre, so its padded length gives the tap count.
             int NTaps = (h == null) ? hre.Length : h.Length;
 
@@ -411,8 +404,6 @@ namespace Agilent.Api.DspMath {
                 tyalign = y ;
             }
 
-            double numSeconds = (System.DateTime.Now - staticstart).TotalSeconds ;
-                
             return tyalign;    
         }
 
@@ -422,8 +413,6 @@ namespace Agilent.Api.DspMath {
         /// replaced.
         /// </summary>
         public void FilterArrayInPlace(ref Complex [] x, bool Circular) {
-            System.DateTime	staticstart = System.DateTime.Now ;
-
             int NTaps = (h == null) ? hre.Length : h.Length ;
 
             Complex [] forward = new Complex[FFTSize];
@@ -484,7 +473,6 @@ namespace Agilent.Api.DspMath {
                 TransferIdft( blockIndex, OverlapCount, TransferLength, Circular, inverse, ref x ) ;
                 OverlapCount = Overlap ;
             }
-            double numSeconds = (System.DateTime.Now - staticstart).TotalSeconds ;
             return ;
         }
         /// <summary>
