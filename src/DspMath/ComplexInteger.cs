@@ -74,7 +74,7 @@ namespace Agilent.Api.DspMath
 		public override int GetHashCode()
 		{
 			// Equal parts hash to 0, and swapped parts give the same hash.
-			return (int)Re ^ (int)Im;
+			return Re ^ Im;
 		}
 		/// <summary>
 		/// Returns the magnitude of the complex number.
@@ -84,7 +84,7 @@ namespace Agilent.Api.DspMath
         public int Magnitude
 		{
             // Squares are taken in double so that large parts do not overflow int.
-            get { return (int)Math.Round(Math.Sqrt((double)Re * (double)Re + (double)Im * (double)Im)); }
+            get { return (int)Math.Round(Math.Sqrt((double)Re * Re + (double)Im * Im)); }
 		}
 		/// <summary>
 		/// Returns the magnitude squared of the complex number.
