@@ -203,15 +203,15 @@ namespace Agilent.Api.DspMath{
 		    for( int i = 0; i < numPts; i++ ) {
 			    A[0, i] = new Complex( 1.0, 0 ) ;
 			    for( int j = 1; j <= n; j++ )
-				    A[j, i] = new Complex( System.Math.Pow( x[i], (double)j ), 0 ) ;
+				    A[j, i] = new Complex( System.Math.Pow( x[i], j ), 0 ) ;
 			    b[i, 0] = new Complex( y[i], 0 ) ;
 		    }
 
-		    Matrix ATranspose = A*A.Transpose(); // A'*A (w/o conjugation)
+		    Matrix ATA = A*A.Transpose(); // A'*A (w/o conjugation)
 		    Matrix ATb = A*b;	// A'*b (w/o conjugation)
 		    // Returns null when there are fewer than n+1 distinct x values, and the following
 		    // multiply then throws.
-		    Matrix ATAInverse = ATranspose.Inverse() ;
+		    Matrix ATAInverse = ATA.Inverse() ;
 		    Matrix result_m = ATAInverse*ATb;
 
     		double[] result = new double[n+1] ;
